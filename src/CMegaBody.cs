@@ -1,4 +1,3 @@
-using MyFileStream;
 using SharpGL;
 using System.IO;
 namespace KinViewer
