@@ -1028,6 +1028,7 @@ public class MainWindow : Form
 
 	private void toolStripButtonAbout_Click(object sender, EventArgs e)
 	{
+		MessageBox.Show(this.Text + "\n" + typeof(MainWindow).Assembly.GetName().Version, toolStripButtonAbout.ToolTipText);
 	}
 
 	private void toolStripButtonXY_Click(object sender, EventArgs e)
@@ -1089,6 +1090,7 @@ public class MainWindow : Form
 
 	private void MainWindow_DragDrop(object sender, DragEventArgs e)
 	{
+		DisplayFile((string)e.Data.GetData(typeof(string)));
 	}
 
 	private void MainWindow_DragEnter(object sender, DragEventArgs e)
