@@ -15,8 +15,8 @@ namespace KinViewer.Tests
             {
                 using (MainWindow w = Ui.Start(new KinFile { Collisions = true }))
                 {
-                    CMyOpenGL gl = Ui.Get<CMyOpenGL>(w, "gl");
-                    CKinematic kinematic = Ui.Get<CKinematic>(w, "m_kinematic");
+                    CMyOpenGL gl = Ui.Gl(w);
+                    CKinematic kinematic = Ui.Kinematic(w);
                     Func<uint, int> Lines = uMs => Ui.Feedback(gl, () => kinematic.Draw(gl, uMs, false, 1)).Count(kv => kv.Key == "line");
                     Ui.Item(w, "toolStripButtonISO").PerformClick();
 
@@ -34,8 +34,8 @@ namespace KinViewer.Tests
             {
                 using (MainWindow w = Ui.Start(new KinFile { Other = true }))
                 {
-                    CMyOpenGL gl = Ui.Get<CMyOpenGL>(w, "gl");
-                    CKinematic kinematic = Ui.Get<CKinematic>(w, "m_kinematic");
+                    CMyOpenGL gl = Ui.Gl(w);
+                    CKinematic kinematic = Ui.Kinematic(w);
                     Func<uint, string[]> Polygons = uMs => Ui.Feedback(gl, () => kinematic.Draw(gl, uMs, false, 1))
                         .Where(kv => kv.Key == "polygon").Select(kv => string.Join(" ", kv.Value.Select(f => f.ToString("F2")))).ToArray();
                     Ui.Item(w, "toolStripButtonISO").PerformClick();
@@ -56,7 +56,7 @@ namespace KinViewer.Tests
             {
                 using (MainWindow w = Ui.Start(new KinFile()))
                 {
-                    CMyOpenGL gl = Ui.Get<CMyOpenGL>(w, "gl");
+                    CMyOpenGL gl = Ui.Gl(w);
                     CBox box = new CBox();
                     box.Initialize();
                     box.Add(0, 1);

@@ -13,8 +13,6 @@ namespace KinViewer.Tests
         const uint GL_LIGHTING = 0x0B50, GL_LIGHT0 = 0x4000, GL_COLOR_CLEAR_VALUE = 0x0C22, GL_LINE_WIDTH = 0x0B21;
         const uint GL_MODELVIEW_MATRIX = 0x0BA6, GL_PROJECTION_MATRIX = 0x0BA7, GL_VIEWPORT = 0x0BA2;
 
-        static CMyOpenGL Gl(MainWindow w) { return Ui.Get<CMyOpenGL>(w, "gl"); }
-        static CKinematic Kinematic(MainWindow w) { return Ui.Get<CKinematic>(w, "m_kinematic"); }
         static TrackBar Slider(MainWindow w) { return Ui.Control<TrackBar>(w, "trackBarTime"); }
         static string TimeText(MainWindow w) { return Ui.Item(w, "toolStripButtonTimeText").Text; }
         static void Click(MainWindow w, string strItem) { Ui.Item(w, strItem).PerformClick(); }
@@ -39,9 +37,9 @@ namespace KinViewer.Tests
                     Assert.Equal(18, Ui.Control<ToolStrip>(w, "toolStrip1").Items.Count);
                     Assert.Equal("Show edges", Ui.Control<CheckBox>(w, "checkBoxShowEdges").Text);
                     Assert.Equal(1, Ui.Control<NumericUpDown>(w, "numericUpDownWidth").Value);
-                    Assert.Equal(1.0, Ui.GlGet(Gl(w), GL_LIGHTING)[0]);
-                    Assert.Equal(1.0, Ui.GlGet(Gl(w), GL_LIGHT0)[0]);
-                    Assert.Equal(Color.LightGray.G / 255.0, Ui.GlGet(Gl(w), GL_COLOR_CLEAR_VALUE)[1], 5);
+                    Assert.Equal(1.0, Ui.GlGet(Ui.Gl(w), GL_LIGHTING)[0]);
+                    Assert.Equal(1.0, Ui.GlGet(Ui.Gl(w), GL_LIGHT0)[0]);
+                    Assert.Equal(Color.LightGray.G / 255.0, Ui.GlGet(Ui.Gl(w), GL_COLOR_CLEAR_VALUE)[1], 5);
                 }
             });
         }
@@ -59,7 +57,7 @@ namespace KinViewer.Tests
                     Assert.False(Ui.Control<CheckBox>(w, "checkBoxShowEdges").Enabled);
                     Assert.False(Ui.Control<NumericUpDown>(w, "numericUpDownWidth").Enabled);
                     Ui.WaitFor(() => !Ui.Get<bool>(w, "m_bAutoZoomPending"));
-                    Assert.Equal(Math.Sqrt(80 * 80 + 30 * 30 + 20 * 20) / 1.6, Gl(w).SphereRad, 6);
+                    Assert.Equal(Math.Sqrt(80 * 80 + 30 * 30 + 20 * 20) / 1.6, Ui.Gl(w).SphereRad, 6);
 
                     Form dlg = null;
                     Ui.Dialogs(w, () => Click(w, "toolStripButtonLoad"), d => { dlg = d; d.Close(); });
@@ -77,7 +75,7 @@ namespace KinViewer.Tests
             {
                 using (MainWindow w = Ui.Start(new KinFile { Steps = 11, Edges = true }))
                 {
-                    Assert.Equal(1000, Kinematic(w).EndTimeMs);
+                    Assert.Equal(1000, Ui.Kinematic(w).EndTimeMs);
                     Assert.Equal(20, Slider(w).Maximum);
                     Assert.True(Ui.Control<CheckBox>(w, "checkBoxShowEdges").Enabled);
                 }
@@ -101,7 +99,7 @@ namespace KinViewer.Tests
                     Assert.Equal(DragDropEffects.Copy, text.Effect);
                     Ui.Call(w, "OnDragDrop", text);
 
-                    Assert.Equal(500, Kinematic(w).EndTimeMs);
+                    Assert.Equal(500, Ui.Kinematic(w).EndTimeMs);
                     Assert.Equal(10, Slider(w).Maximum);
                 }
             });
@@ -119,8 +117,8 @@ namespace KinViewer.Tests
                     var lstTexts = Ui.Dialogs(w, () => Ui.Call(w, "DisplayFile", strPath), d => d.Close());
 
                     Assert.Contains("Step size in kinematics file must be positive", Assert.Single(lstTexts));
-                    Assert.Null(Kinematic(w));
-                    Assert.Empty(Ui.Feedback(Gl(w), () => Paint(w)));
+                    Assert.Null(Ui.Kinematic(w));
+                    Assert.Empty(Ui.Feedback(Ui.Gl(w), () => Paint(w)));
                 }
             });
         }
@@ -135,7 +133,7 @@ namespace KinViewer.Tests
                     Click(w, "toolStripButtonPlay");
                     Assert.Equal("Play", Ui.Status(w));
                     Paint(w);
-                    Assert.Equal((int)Kinematic(w).CurrentTimeMs / 50, Slider(w).Value);
+                    Assert.Equal((int)Ui.Kinematic(w).CurrentTimeMs / 50, Slider(w).Value);
 
                     Click(w, "toolStripButtonReverse");
                     Assert.Equal("Reverse", Ui.Status(w));
@@ -144,16 +142,16 @@ namespace KinViewer.Tests
 
                     // A typed time past the last status at 3.9 s is held at the end of the slider.
                     TypeTime(w, "4.5");
-                    Assert.Equal(3900u, Kinematic(w).CurrentTimeMs);
+                    Assert.Equal(3900u, Ui.Kinematic(w).CurrentTimeMs);
                     Assert.Equal(Slider(w).Maximum, Slider(w).Value);
                     // Playing on past the end starts over.
-                    Kinematic(w).Draw(Gl(w), 4500, false, 1);
-                    Assert.Equal(500u, Kinematic(w).CurrentTimeMs);
+                    Ui.Kinematic(w).Draw(Ui.Gl(w), 4500, false, 1);
+                    Assert.Equal(500u, Ui.Kinematic(w).CurrentTimeMs);
 
                     Click(w, "toolStripButtonStop");
                     Assert.Equal("Stop", Ui.Status(w));
                     Paint(w);
-                    Assert.Equal(0u, Kinematic(w).CurrentTimeMs);
+                    Assert.Equal(0u, Ui.Kinematic(w).CurrentTimeMs);
                     Assert.Equal(".00", TimeText(w));
                 }
             });
@@ -197,7 +195,7 @@ namespace KinViewer.Tests
                     Slider(w).Value = 30;
                     Paint(w);
 
-                    Assert.Equal(1500u, Kinematic(w).CurrentTimeMs);
+                    Assert.Equal(1500u, Ui.Kinematic(w).CurrentTimeMs);
                     Assert.Equal("1.50", TimeText(w));
                 }
             });
@@ -215,7 +213,7 @@ namespace KinViewer.Tests
                     TypeTime(w, "2.5");
 
                     Assert.Equal("Pause", Ui.Status(w));
-                    Assert.Equal(2500u, Kinematic(w).CurrentTimeMs);
+                    Assert.Equal(2500u, Ui.Kinematic(w).CurrentTimeMs);
                     Assert.Equal(50, Slider(w).Value);
                 }
             });
@@ -251,13 +249,13 @@ namespace KinViewer.Tests
                     };
                     foreach (var view in views)
                     {
-                        Gl(w).ScaleFactor = 3;
+                        Ui.Gl(w).ScaleFactor = 3;
                         Click(w, view.Item1);
-                        double[] adModel = Ui.GlGet(Gl(w), GL_MODELVIEW_MATRIX);
+                        double[] adModel = Ui.GlGet(Ui.Gl(w), GL_MODELVIEW_MATRIX);
                         AssertNear(view.Item2, Row(adModel, 2));
                         AssertNear(view.Item3, Row(adModel, 1));
-                        Assert.Equal(dRadius, Gl(w).SphereRad, 6);
-                        Assert.Equal(1 / (dXFactor * dRadius), Ui.GlGet(Gl(w), GL_PROJECTION_MATRIX)[0], 6);
+                        Assert.Equal(dRadius, Ui.Gl(w).SphereRad, 6);
+                        Assert.Equal(1 / (dXFactor * dRadius), Ui.GlGet(Ui.Gl(w), GL_PROJECTION_MATRIX)[0], 6);
                     }
                 }
             });
@@ -280,7 +278,7 @@ namespace KinViewer.Tests
             {
                 using (MainWindow w = Ui.Start(new KinFile()))
                 {
-                    CMyOpenGL gl = Gl(w);
+                    CMyOpenGL gl = Ui.Gl(w);
                     Click(w, "toolStripButtonXY");
 
                     Ui.Call(w, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, 50, 50, 120));
@@ -320,9 +318,9 @@ namespace KinViewer.Tests
                 using (MainWindow w = Ui.Start(new KinFile()))
                 {
                     w.Size = new Size(800, 400);
-                    double[] adProjection = Ui.GlGet(Gl(w), GL_PROJECTION_MATRIX);
+                    double[] adProjection = Ui.GlGet(Ui.Gl(w), GL_PROJECTION_MATRIX);
 
-                    Assert.Equal(new double[] { 0, 0, w.Width, w.Height }, Ui.GlGet(Gl(w), GL_VIEWPORT).Take(4));
+                    Assert.Equal(new double[] { 0, 0, w.Width, w.Height }, Ui.GlGet(Ui.Gl(w), GL_VIEWPORT).Take(4));
                     Assert.Equal(w.Width / (double)w.Height, adProjection[5] / adProjection[0], 6);
                 }
             });
@@ -335,12 +333,12 @@ namespace KinViewer.Tests
             {
                 using (MainWindow w = Ui.Start(new KinFile { Edges = true }))
                 {
-                    Func<int> Lines = () => Ui.Feedback(Gl(w), () => Paint(w)).Count(kv => kv.Key == "line");
+                    Func<int> Lines = () => Ui.Feedback(Ui.Gl(w), () => Paint(w)).Count(kv => kv.Key == "line");
                     Click(w, "toolStripButtonISO");
                     Ui.Control<NumericUpDown>(w, "numericUpDownWidth").Value = 5;
 
                     Assert.Equal(8, Lines());
-                    Assert.Equal(5.0, Ui.GlGet(Gl(w), GL_LINE_WIDTH)[0]);
+                    Assert.Equal(5.0, Ui.GlGet(Ui.Gl(w), GL_LINE_WIDTH)[0]);
                     Ui.Control<CheckBox>(w, "checkBoxShowEdges").Checked = false;
                     Assert.Equal(0, Lines());
                 }
@@ -363,7 +361,7 @@ namespace KinViewer.Tests
                         d.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick();
                     });
 
-                    Assert.Equal(20 / 255.0, Ui.GlGet(Gl(w), GL_COLOR_CLEAR_VALUE)[1], 5);
+                    Assert.Equal(20 / 255.0, Ui.GlGet(Ui.Gl(w), GL_COLOR_CLEAR_VALUE)[1], 5);
                     Assert.Equal(colour.ToArgb(), w.GetRegistryKey().GetValue("BackgroundColour"));
 
                     int[] aiCustom = null;
@@ -390,7 +388,7 @@ namespace KinViewer.Tests
                     Assert.Equal(7, w2.LineWidth);
                     Assert.False(Ui.Control<CheckBox>(w2, "checkBoxShowEdges").Checked);
                     Assert.False(w2.ShowEdges);
-                    Assert.Equal(Color.Navy.B / 255.0, Ui.GlGet(Gl(w2), GL_COLOR_CLEAR_VALUE)[2], 5);
+                    Assert.Equal(Color.Navy.B / 255.0, Ui.GlGet(Ui.Gl(w2), GL_COLOR_CLEAR_VALUE)[2], 5);
                 }
             });
         }

@@ -90,6 +90,16 @@ namespace KinViewer.Tests
             return Control<ToolStrip>(w, "toolStrip1").Items[strName];
         }
 
+        internal static CMyOpenGL Gl(MainWindow w)
+        {
+            return Get<CMyOpenGL>(w, "gl");
+        }
+
+        internal static CKinematic Kinematic(MainWindow w)
+        {
+            return Get<CKinematic>(w, "m_kinematic");
+        }
+
         internal static string Status(MainWindow w)
         {
             return Get<object>(w, "PlayStatus").ToString();
