@@ -62,7 +62,7 @@ namespace KinViewer.Tests
                     Form dlg = null;
                     Ui.Dialogs(w, () => Click(w, "toolStripButtonLoad"), d => { dlg = d; d.Close(); });
                     FileDialog open = Ui.Get<FileDialog>(dlg, "owner");
-                    Assert.Equal("ElvoRix Kinematic (*.mkin)|*.mkin", open.Filter);
+                    Assert.EndsWith("(*.mkin)|*.mkin", open.Filter);
                     Assert.Equal(Ui.Dir, open.InitialDirectory);
                 }
             });

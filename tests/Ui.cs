@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Win32;
@@ -63,7 +64,10 @@ namespace KinViewer.Tests
         {
             Environment.CurrentDirectory = Dir;
             file.Write(Environment.GetCommandLineArgs()[1]);
-            Registry.CurrentUser.DeleteSubKeyTree(@"Software\Melnonor\MegaKin", false);
+            MainWindow wSettings = (MainWindow)FormatterServices.GetUninitializedObject(typeof(MainWindow));
+            using (RegistryKey reg = wSettings.GetRegistryKey())
+                foreach (string strName in reg.GetValueNames())
+                    reg.DeleteValue(strName);
             MainWindow w = new MainWindow();
             w.Show();
             return w;
