@@ -108,7 +108,9 @@ namespace KinViewer
 
             MakeCurrent();
 
-            MatrixMode(MODELVIEW);
+            // Drops the translation of an earlier fit or pan, so that only this centre is moved to
+            // the origin.
+            MoveCentreTo(0, 0, 0);
 
             Translate(-PntCentre.X, -PntCentre.Y, -PntCentre.Z);
 

@@ -1015,7 +1015,8 @@ public class MainWindow : Form
 		double dTime;
 		if (double.TryParse(toolStripButtonTimeText.Text, out dTime))
 		{
-			uint uTimeMs = Convert.ToUInt32(dTime * 1000);
+			// Times outside what a uint holds in ms, such as negative ones, are held at its ends.
+			uint uTimeMs = Convert.ToUInt32(Math.Min(Math.Max(0, dTime * 1000), uint.MaxValue));
 			m_uSystemTimeStartedAt = SystemTimeMs() - uTimeMs;
 			// Painting in Pause moves the start by the elapsed delta, so the start is set again
 			// afterwards to hold the typed time, e.g. 2.5 s gives 2500 ms.
@@ -1127,6 +1128,7 @@ public class MainWindow : Form
 				int customColour = (int)reg.GetValue("CustomColour_" + i, 0);
 				saveCustomColours[i] = customColour;
 			}
+			reg.Close();
 			dlg.CustomColors = saveCustomColours;
 		}
 		catch

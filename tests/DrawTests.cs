@@ -6,7 +6,7 @@ namespace KinViewer.Tests
 {
     public class DrawTests
     {
-        const uint GL_PROJECTION_MATRIX = 0x0BA7;
+        const uint GL_MODELVIEW_MATRIX = 0x0BA6, GL_PROJECTION_MATRIX = 0x0BA7;
 
         [Fact]
         public void Job9_CollisionPointsAreDrawnAsStarsAtTheirTime()
@@ -69,6 +69,10 @@ namespace KinViewer.Tests
                     box.Add(1, 6);
                     gl.FitPartsInView(box, w);
                     Assert.Equal(3.125, gl.SphereRad, 9);
+                    // The second fit moves the new centre (2.5, 4, 3) to the origin, not the sum of both.
+                    double[] adModel = Ui.GlGet(gl, GL_MODELVIEW_MATRIX);
+                    for (int i = 0; i < 3; i++)
+                        Assert.Equal(0, adModel[i] * 2.5 + adModel[4 + i] * 4 + adModel[8 + i] * 3 + adModel[12 + i], 5);
 
                     w.Size = new System.Drawing.Size(800, 400);
                     double dShort = Math.Min(w.Width, w.Height);

@@ -6,7 +6,8 @@ namespace KinViewer.Tests
 {
     /// <summary>
     /// Writes kinematics files in the viewer's binary format: two boxes, the second moving one unit
-    /// in x and two in y per step, an optional static box and collision points at 500 and 1000 ms.
+    /// in x and two in y per step, an optional static box and collision points at 500 and 1000 ms. The
+    /// first edge of a box runs from node 0 over nodes 4 and 5 to node 1.
     /// </summary>
     class KinFile
     {
@@ -72,7 +73,7 @@ namespace KinViewer.Tests
                         Float(x0 + a * dx, y0 + b * dy, z0 + c * dz, 0, 0, 1);
             if (Edges)
             {
-                Index(0, -1, -1, 1);
+                Index(0, 4, 5, 1);
                 Index(1, -1, -1, 3);
                 Index(3, -1, -1, 2);
                 Index(2, -1, -1, 0);

@@ -215,6 +215,10 @@ namespace KinViewer.Tests
                     Assert.Equal("Pause", Ui.Status(w));
                     Assert.Equal(2500u, Ui.Kinematic(w).CurrentTimeMs);
                     Assert.Equal(50, Slider(w).Value);
+
+                    TypeTime(w, "-1");
+                    Assert.Equal(0u, Ui.Kinematic(w).CurrentTimeMs);
+                    Assert.Equal(0, Slider(w).Value);
                 }
             });
         }
@@ -337,7 +341,8 @@ namespace KinViewer.Tests
                     Click(w, "toolStripButtonISO");
                     Ui.Control<NumericUpDown>(w, "numericUpDownWidth").Value = 5;
 
-                    Assert.Equal(8, Lines());
+                    // Per box, the first edge has three lines through its intermediate nodes, the others one.
+                    Assert.Equal(12, Lines());
                     Assert.Equal(5.0, Ui.GlGet(Ui.Gl(w), GL_LINE_WIDTH)[0]);
                     Ui.Control<CheckBox>(w, "checkBoxShowEdges").Checked = false;
                     Assert.Equal(0, Lines());
