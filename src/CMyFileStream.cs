@@ -152,15 +152,14 @@ namespace KinViewer
         }
 
         /// <summary>
-        /// A single Read call may return fewer bytes than asked for and the count is not checked,
-        /// so the tail can stay zero.
+        /// Like the other reads, throws when the file ends before all bytes are read.
         /// </summary>
         public byte[] ReadByteArray(int iCntBytes)
         {
             byte[] aBytes = new byte[iCntBytes];
 
-            if (iCntBytes > 0)
-                Read(aBytes, 0, iCntBytes);
+            if (iCntBytes > 0 && Read(aBytes, 0, iCntBytes) < iCntBytes)
+                throw new System.Exception("unexpected EOF");
 
             return aBytes;
         }

@@ -116,10 +116,14 @@ namespace KinViewer
         //------------------------------------------------------------------------------
         public void PrepareDialog(Form dlg, string strTranslateSection)
         {
+            // A named section is used for this dialog alone; null keeps the current one.
+            string strSection = Section;
+            Section = strTranslateSection ?? Section;
             dlg.Text = T(dlg.Text);
 
             foreach (Control ctrl in dlg.Controls)
                 PrepareControls(ctrl);
+            Section = strSection;
         }
     }
 }

@@ -138,7 +138,7 @@ namespace KinViewer
                     string strLine;
                     while ((strLine = m_sr.ReadLine()) != null && strValue == null)
                     {
-                        if ((strLine.Length > 0) && (strLine[0] == '['))
+                        if (strLine.TrimStart().StartsWith("["))
                             break;
 
                         CMyParseString pszLine = new CMyParseString(strLine);
