@@ -47,7 +47,7 @@ namespace KinViewer
                     continue;
                 gl.Begin(OpenGL.GL_LINE_STRIP);
                 gl.Vertex(aMeshNodes[e.iV0].afPos[0], aMeshNodes[e.iV0].afPos[1], aMeshNodes[e.iV0].afPos[2]);
-                if ((e.iI0 >= 0) && (e.iIN >= 0) && (e.iI0 <= e.iIN) && (e.iIN < aMeshNodes.Length))
+                if ((e.iI0 >= 0) && (e.iI0 <= e.iIN) && (e.iIN < aMeshNodes.Length))
                 {
                     for (int k = e.iI0; k <= e.iIN; k++)
                         gl.Vertex(aMeshNodes[k].afPos[0], aMeshNodes[k].afPos[1], aMeshNodes[k].afPos[2]);
