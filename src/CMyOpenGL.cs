@@ -36,37 +36,37 @@ namespace KinViewer
             float[] light0pos = new float[] { 1.0f, 1.0f, 1.0f, 0.0f };
             float[] light1pos = new float[] { -1.0f, 1.0f, 1.0f, 0.0f };
 
-            Enable(OpenGL.LIGHTING);
-            Light(OpenGL.LIGHT0, OpenGL.POSITION, light0pos);
-            Enable(OpenGL.LIGHT0);
+            Enable(OpenGL.GL_LIGHTING);
+            Light(OpenGL.GL_LIGHT0, OpenGL.GL_POSITION, light0pos);
+            Enable(OpenGL.GL_LIGHT0);
 
-            Light(OpenGL.LIGHT1, OpenGL.POSITION, light1pos);
-            Enable(OpenGL.LIGHT1);
+            Light(OpenGL.GL_LIGHT1, OpenGL.GL_POSITION, light1pos);
+            Enable(OpenGL.GL_LIGHT1);
 
-            Enable(OpenGL.DEPTH_TEST);
+            Enable(OpenGL.GL_DEPTH_TEST);
 
-            Enable(OpenGL.COLOR_MATERIAL);
+            Enable(OpenGL.GL_COLOR_MATERIAL);
 
             float[] specularity = { 0.4f, 0.4f, 0.4f, 0.5f };
             float[] shininess = { 10.0f };
-            Material(OpenGL.FRONT_AND_BACK, OpenGL.SPECULAR, specularity);
-            Material(OpenGL.FRONT_AND_BACK, OpenGL.SHININESS, shininess);
+            Material(OpenGL.GL_FRONT_AND_BACK, OpenGL.GL_SPECULAR, specularity);
+            Material(OpenGL.GL_FRONT_AND_BACK, OpenGL.GL_SHININESS, shininess);
 
             Viewport(0, 0, iWidth, iHeight);
 
-            MatrixMode(OpenGL.PROJECTION);
+            MatrixMode(OpenGL.GL_PROJECTION);
 
             LoadIdentity();
 
             Perspective(45.0f, (float)iWidth / (float)iHeight, 0.1f, 100.0);
 
-            MatrixMode(OpenGL.MODELVIEW);
+            MatrixMode(OpenGL.GL_MODELVIEW);
             LoadIdentity();
 
             ClearColor(0.2f, 0.2f, 0.4f, 0.0f);
             // Perspective set above is only a start; FitPartsInView and SetViewVolume replace it
             // with an orthographic projection.
-            OpenGL.glClear(OpenGL.COLOR_BUFFER_BIT | OpenGL.DEPTH_BUFFER_BIT);
+            Clear(OpenGL.GL_COLOR_BUFFER_BIT | OpenGL.GL_DEPTH_BUFFER_BIT);
         }
 
         //------------------------------------------------------------------------------
@@ -74,10 +74,10 @@ namespace KinViewer
         {
             // Keeps the current rotation part of the modelview matrix and overwrites only the
             // translation column, elements 12 to 14 in column-major order.
-            MatrixMode(MODELVIEW);
+            MatrixMode(GL_MODELVIEW);
 
             double[] adModel = new double[16];
-            GetDouble(MODELVIEW_MATRIX, adModel);
+            GetDouble(GL_MODELVIEW_MATRIX, adModel);
 
             adModel[12] = -x;
             adModel[13] = -y;
@@ -131,12 +131,12 @@ namespace KinViewer
             if (dZ > MAX_SPHERE_SIZE)
                 dZ = MAX_SPHERE_SIZE;
 
-            MatrixMode(PROJECTION);
+            MatrixMode(GL_PROJECTION);
             LoadIdentity();
             Ortho(-dXFactor * SphereRad * ScaleFactor, dXFactor * SphereRad * ScaleFactor,
                     -dYFactor * SphereRad * ScaleFactor, dYFactor * SphereRad * ScaleFactor,
                     -dZ, dZ);
-            MatrixMode(MODELVIEW);
+            MatrixMode(GL_MODELVIEW);
         }
     }
 }

@@ -26,21 +26,6 @@ namespace SharpGL
         public const uint GL_COLOR_MATERIAL = 0x0B57;
         public const uint GL_FRONT_AND_BACK = 0x0408;
 
-        public const uint DEPTH_BUFFER_BIT = GL_DEPTH_BUFFER_BIT;
-        public const uint COLOR_BUFFER_BIT = GL_COLOR_BUFFER_BIT;
-        public const uint MODELVIEW = GL_MODELVIEW;
-        public const uint PROJECTION = GL_PROJECTION;
-        public const uint MODELVIEW_MATRIX = GL_MODELVIEW_MATRIX;
-        public const uint LIGHTING = GL_LIGHTING;
-        public const uint LIGHT0 = GL_LIGHT0;
-        public const uint LIGHT1 = GL_LIGHT1;
-        public const uint POSITION = GL_POSITION;
-        public const uint SPECULAR = GL_SPECULAR;
-        public const uint SHININESS = GL_SHININESS;
-        public const uint DEPTH_TEST = GL_DEPTH_TEST;
-        public const uint COLOR_MATERIAL = GL_COLOR_MATERIAL;
-        public const uint FRONT_AND_BACK = GL_FRONT_AND_BACK;
-
         const string GL = "libGL.so.1";
         const string GLU = "libGLU.so.1";
         const string X11 = "libX11.so.6";
@@ -121,7 +106,7 @@ namespace SharpGL
         public void CallList(uint uList) { glCallList(uList); }
         public void LineWidth(float fWidth) { glLineWidth(fWidth); }
 
-        [DllImport(GL)] public static extern void glClear(uint uMask);
+        [DllImport(GL)] static extern void glClear(uint uMask);
         [DllImport(GL)] static extern void glEnable(uint uCap);
         [DllImport(GL)] static extern void glLightfv(uint uLight, uint uName, float[] afParams);
         [DllImport(GL)] static extern void glMaterialfv(uint uFace, uint uName, float[] afParams);
