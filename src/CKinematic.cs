@@ -46,8 +46,8 @@ namespace KinViewer
             m_aKinBodies = new CKinBody[uCntBodies];
             for (uint i = 0; i < m_aKinBodies.GetLength(0); i++)
             {
-                const uint cuTmp = 2;
-                m_aKinBodies[i] = new CKinBody(cuTmp * i + 1, cuTmp * i + 2);
+                const uint cuListsPerBody = 2;
+                m_aKinBodies[i] = new CKinBody(cuListsPerBody * i + 1, cuListsPerBody * i + 2);
                 m_aKinBodies[i].Read(s, gl);
             }
 
@@ -57,8 +57,8 @@ namespace KinViewer
                 m_aKinOtherBodies = new CKinBody[uCntOtherBodies];
                 for (uint i = 0; i < uCntOtherBodies; i++)
                 {
-                    const uint cuTmp = 2;
-                    m_aKinOtherBodies[i] = new CKinBody(uCntBodies * cuTmp * 2 + cuTmp * i + 1, uCntBodies * cuTmp * 2 + cuTmp * i + 2);
+                    const uint cuListsPerBody = 2;
+                    m_aKinOtherBodies[i] = new CKinBody(uCntBodies * cuListsPerBody * 2 + cuListsPerBody * i + 1, uCntBodies * cuListsPerBody * 2 + cuListsPerBody * i + 2);
                     m_aKinOtherBodies[i].Read(s, gl);
                 }
                 s.ReadMandatoryString("StepSize");
@@ -147,8 +147,7 @@ namespace KinViewer
         private void DrawCollision(OpenGL gl, CPoint pnt)
         {
             gl.Color(1.0, 0.0, 0.0);
-            const uint cuGL_LINES = 1;
-            gl.Begin(cuGL_LINES);
+            gl.Begin(OpenGL.GL_LINES);
             gl.Vertex(pnt.x - LineLengthForCollisionDrawing, pnt.y - LineLengthForCollisionDrawing, pnt.z);
             gl.Vertex(pnt.x + LineLengthForCollisionDrawing, pnt.y + LineLengthForCollisionDrawing, pnt.z);
             gl.Vertex(pnt.x - LineLengthForCollisionDrawing, pnt.y + LineLengthForCollisionDrawing, pnt.z);

@@ -113,8 +113,7 @@ namespace KinViewer
          *--------------------------------------------------------------------------------*/
         internal void AddToDisplayList(OpenGL gl)
         {
-            const uint cuGL_TRIANGLES = 4;
-            gl.Begin(cuGL_TRIANGLES);
+            gl.Begin(OpenGL.GL_TRIANGLES);
             gl.Color((float)((m_colRGB & 255) / 255.0), (float)(((m_colRGB >> 8) & 255) / 255.0), (float)(((m_colRGB >> 16) & 255) / 255.0), 0.8f);
             foreach (DataPerFace_t dpf in m_aFaceData)
             {

@@ -8,6 +8,7 @@ namespace SharpGL
 {
     public class OpenGL
     {
+        public const uint GL_LINES = 0x0001;
         public const uint GL_LINE_STRIP = 0x0003;
         public const uint GL_TRIANGLES = 0x0004;
         public const uint GL_DEPTH_BUFFER_BIT = 0x0100;
