@@ -5,10 +5,10 @@ namespace KinViewer
         double[] m_adMin = new double[3];
         double[] m_adMax = new double[3];
 
-        internal double   XMin
+        internal double XMin
         {
-            get { return   m_adMin[0] ; }
-            set {   m_adMin[0] = value; }
+            get { return m_adMin[0]; }
+            set { m_adMin[0] = value; }
         }
         internal double YMin
         {

@@ -31,7 +31,6 @@ namespace KinViewer
             // If there is no path, assume the file is in the same folder as this assembly.
             if (strFile.IndexOfAny(new char[] { '\\', '/', ':' }) < 0)
             {
-                // Name without path is resolved next to this assembly.
                 string strFolder = Path.GetDirectoryName(typeof(CTranslator).Assembly.Location);
 
                 m_strFilename = Path.Combine (strFolder, strFile);

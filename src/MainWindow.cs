@@ -522,7 +522,7 @@ public class MainWindow : Form
 
 	void TestDisplay(SharpGL.OpenGL gl)
 	{
-		gl.Clear((uint)(OpenGL.GL_COLOR_BUFFER_BIT|OpenGL.GL_DEPTH_BUFFER_BIT)); 
+		gl.Clear(OpenGL.GL_COLOR_BUFFER_BIT|OpenGL.GL_DEPTH_BUFFER_BIT); 
 		gl.Begin(OpenGL.GL_TRIANGLES);
 		gl.Color(1.0f,0.0f,0.0f);
 		gl.Vertex(0.0f,1.0f,0.0f);
@@ -714,7 +714,7 @@ public class MainWindow : Form
 
 		// Make the rendering context current
 		gl.MakeCurrent();
-		gl.Clear((uint)(OpenGL.GL_COLOR_BUFFER_BIT | OpenGL.GL_DEPTH_BUFFER_BIT));
+		gl.Clear(OpenGL.GL_COLOR_BUFFER_BIT | OpenGL.GL_DEPTH_BUFFER_BIT);
 		if (m_kinematic != null)
 			m_kinematic.Draw(gl, AnimationTime(), ShowEdges, LineWidth);
 		// Double buffered; nothing shows until the swap.
@@ -999,8 +999,7 @@ public class MainWindow : Form
 			m_uSystemTimeStartedAt = (uint)(SystemTimeMs() - 50 * trackBarTime.Value);
 			m_uSystemTimePausedAt = (uint)(50 * trackBarTime.Value);
 		}
-		string stuff = ((50 * trackBarTime.Value) / 1000.0).ToString("###.00");
-		toolStripButtonTimeText.Text = stuff;
+		toolStripButtonTimeText.Text = ((50 * trackBarTime.Value) / 1000.0).ToString("###.00");
 		toolStripButtonTimeText.Control.Refresh();
 	}
 
@@ -1125,8 +1124,7 @@ public class MainWindow : Form
 			int count = (int)reg.GetValue("CustomColourCount", 0);
 			for (int i = 0; i < dlg.CustomColors.Length && i < count; ++i)
 			{
-				int customColour = (int)reg.GetValue("CustomColour_" + i, 0);
-				saveCustomColours[i] = customColour;
+				saveCustomColours[i] = (int)reg.GetValue("CustomColour_" + i, 0);
 			}
 			reg.Close();
 			dlg.CustomColors = saveCustomColours;
